@@ -26,6 +26,13 @@ namespace My3DGFXEngineWrapper
             return ourInstance;
         }
 
+        [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+        public static bool Create()
+        {
+            ourInstance = new EngineWrapper();
+            return ourInstance.Init();
+        }
+
         public void Update(float someElapsedTime)
         {
             bool isRenderReady = true;
@@ -133,6 +140,41 @@ namespace My3DGFXEngineWrapper
             myPausedFlag = true;
             myApp.ReloadCurrent();
             myPausedFlag = false;
+        }
+
+        unsafe public void LoadModel(string aFilePath)
+        {
+            CallWithNativeString(aFilePath, myApp.LoadModel);
+        }
+
+        unsafe public void ActivateCubeMap(string aFilePath)
+        {
+            CallWithNativeString(aFilePath, myApp.CreateSkyBox);
+        }
+
+        unsafe public void CreateALModel(string aSavePath)
+        {
+            CallWithNativeString(aSavePath, myApp.CreateALModel);
+        }
+
+        unsafe public string GetActiveAnimationName()
+        {
+            return CallWithNativeString("", myApp.GetActiveAnimationName);
+        }
+
+        unsafe public void SetActiveAnimationName(string aLabel)
+        {
+            CallWithNativeString(aLabel, myApp.SetActiveAnimationName);
+        }
+
+        unsafe public void InitParticleEmittor(string aFilePath)
+        {
+            CallWithNativeString(aFilePath, myApp.InitParticleEmittor);
+        }
+
+        unsafe public void CompileShader(string aFilePath, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool aDebugFlag)
+        {
+            CallWithNativeString(aFilePath, (std.NativeString* aNativeFilePath) => myApp.CompileShader(aNativeFilePath, aDebugFlag));
         }
 
         public void DeActivateCubeMap()
@@ -334,6 +376,22 @@ namespace My3DGFXEngineWrapper
             myPausedFlag = false;
         }
 
+        unsafe delegate void NativeStringCall(std.NativeString* aString);
+
+        unsafe string CallWithNativeString(string aText, NativeStringCall aCall)
+        {
+            Pause();
+            msclr.interop.marshal_context context = new msclr.interop.marshal_context();
+            std.NativeString nativeString = new std.NativeString();
+            Module1.ConstructNativeString(&nativeString, context.marshal_as(aText));
+            aCall(&nativeString);
+            string result = new string(Module1.GetNativeStringChars(&nativeString));
+            std.NativeString.Release(&nativeString);
+            context.Dispose();
+            UnPause();
+            return result;
+        }
+
         private EngineWrapper()
         {
             myUpdateActive = false;
@@ -346,7 +404,7 @@ namespace My3DGFXEngineWrapper
             myRenderIsDoneFlag = true;
             myPausedFlag = false;
             myElapsedTime = 0.0f;
-            bool W3D_SUCCEEDED = false;
+            bool W3D_SUCCEEDED = myApp.Init();
             return W3D_SUCCEEDED;
         }
 
@@ -588,6 +646,13 @@ namespace msclr.interop
             System.GC.SuppressFinalize(this);
         }
 
+        unsafe public sbyte* marshal_as(string _from_object)
+        {
+            sbyte* _to_object;
+            _clean_up_list.AddLast(new NativeBytePointer(&_to_object, _from_object));
+            return _to_object;
+        }
+
         internal readonly System.Collections.Generic.LinkedList<object> _clean_up_list = new System.Collections.Generic.LinkedList<object>();
         public class CleanUpMarker
         {
@@ -599,6 +664,12 @@ namespace msclr.interop
 
     internal class NativeBytePointer : context_node_base, System.IDisposable
     {
+        unsafe public NativeBytePointer(sbyte** _to_object, string _from_object)
+        {
+            _ptr = (sbyte*)System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(_from_object).ToPointer();
+            *_to_object = _ptr;
+        }
+
         void MyDestructor()
         {
             NativeDestructor();
