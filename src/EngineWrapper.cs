@@ -65,7 +65,7 @@ namespace My3DGFXEngineWrapper
             {
                 return;
             }
-            myPausedFlag = true;
+            Pause();
             myApp.SetXRotation(anXRotation);
             myPausedFlag = false;
         }
@@ -77,7 +77,7 @@ namespace My3DGFXEngineWrapper
             {
                 return;
             }
-            myPausedFlag = true;
+            Pause();
             myApp.SetYRotation(aYRotation);
             myPausedFlag = false;
         }
@@ -89,7 +89,7 @@ namespace My3DGFXEngineWrapper
             {
                 return;
             }
-            myPausedFlag = true;
+            Pause();
             myApp.SetZRotation(aZRotation);
             myPausedFlag = false;
         }
@@ -101,7 +101,7 @@ namespace My3DGFXEngineWrapper
             {
                 return;
             }
-            myPausedFlag = true;
+            Pause();
             myApp.SetAutoRotate(aRotationFlag);
             myPausedFlag = false;
         }
@@ -113,7 +113,7 @@ namespace My3DGFXEngineWrapper
             {
                 return;
             }
-            myPausedFlag = true;
+            Pause();
             myApp.Pitch(aPitch);
             myPausedFlag = false;
         }
@@ -125,7 +125,7 @@ namespace My3DGFXEngineWrapper
             {
                 return;
             }
-            myPausedFlag = true;
+            Pause();
             myApp.Yaw(aYaw);
             myPausedFlag = false;
         }
@@ -137,7 +137,7 @@ namespace My3DGFXEngineWrapper
             {
                 return;
             }
-            myPausedFlag = true;
+            Pause();
             myApp.ReloadCurrent();
             myPausedFlag = false;
         }
@@ -184,7 +184,7 @@ namespace My3DGFXEngineWrapper
             {
                 return;
             }
-            myPausedFlag = true;
+            Pause();
             myApp.DeleteSkyBox();
             myPausedFlag = false;
         }
@@ -196,7 +196,7 @@ namespace My3DGFXEngineWrapper
             {
                 return;
             }
-            myPausedFlag = true;
+            Pause();
             myApp.ApplyLightRotation(anXRotation, aYRotation, aZRotation);
             myPausedFlag = false;
         }
@@ -208,7 +208,7 @@ namespace My3DGFXEngineWrapper
             {
                 return;
             }
-            myPausedFlag = true;
+            Pause();
             myApp.ApplyLightColor(anR, aG, aB);
             myPausedFlag = false;
         }
@@ -220,7 +220,7 @@ namespace My3DGFXEngineWrapper
             {
                 return;
             }
-            myPausedFlag = true;
+            Pause();
             myApp.ApplyLightIntensity(anIntensity);
             myPausedFlag = false;
         }
@@ -232,7 +232,7 @@ namespace My3DGFXEngineWrapper
             {
                 return;
             }
-            myPausedFlag = true;
+            Pause();
             myApp.SetTransparency(aFlag);
             myPausedFlag = false;
         }
@@ -244,7 +244,7 @@ namespace My3DGFXEngineWrapper
             {
                 return;
             }
-            myPausedFlag = true;
+            Pause();
             myApp.Zoom(aZoomValue);
             myPausedFlag = false;
         }
@@ -256,7 +256,7 @@ namespace My3DGFXEngineWrapper
             {
                 return;
             }
-            myPausedFlag = true;
+            Pause();
             myApp.Heave(aHeaveValue);
             myPausedFlag = false;
         }
@@ -268,7 +268,7 @@ namespace My3DGFXEngineWrapper
             {
                 return;
             }
-            myPausedFlag = true;
+            Pause();
             myApp.Strafe(aStrafeValue);
             myPausedFlag = false;
         }
@@ -316,7 +316,9 @@ namespace My3DGFXEngineWrapper
         {
             if (!IsPaused() && myApp != null)
             {
+                Pause();
                 myApp.SetActiveAnimationNrOfFrames(aFrameCount);
+                UnPause();
             }
         }
 
@@ -666,7 +668,9 @@ namespace msclr.interop
     {
         unsafe public NativeBytePointer(sbyte** _to_object, string _from_object)
         {
-            _ptr = (sbyte*)System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(_from_object).ToPointer();
+            int byteCount = System.Text.Encoding.UTF8.GetByteCount(_from_object);
+            _ptr = (sbyte*)System.Runtime.InteropServices.NativeMemory.AllocZeroed((nuint)byteCount + 1);
+            System.Text.Encoding.UTF8.GetBytes(_from_object, new System.Span<byte>(_ptr, byteCount));
             *_to_object = _ptr;
         }
 

@@ -18,7 +18,7 @@ internal static unsafe partial class Module1
 {
     public static void free(void* aPointer)
     {
-        Marshal.FreeHGlobal((System.IntPtr)aPointer);
+        NativeMemory.Free(aPointer);
     }
 
     public static void Sleep(uint someMilliseconds)
@@ -53,7 +53,7 @@ internal static unsafe partial class Module1
 
     public static void ReleaseNativeString(std.NativeString* aString)
     {
-        free(*(sbyte**)aString);
+        Marshal.FreeHGlobal(*(System.IntPtr*)aString);
         *(sbyte**)aString = null;
     }
 

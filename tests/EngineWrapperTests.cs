@@ -74,6 +74,12 @@ namespace My3DGFXEngineWrapper.Tests
             myEngine.SetAutoRotate(true);
             RunFrame(1000);
             Assert.Equal(4.14f, rotation[1], 3);
+            System.Reflection.FieldInfo renderIsDone = typeof(EngineWrapper).GetField("myRenderIsDoneFlag", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            renderIsDone.SetValue(myEngine, false);
+            System.Threading.Tasks.Task setter = System.Threading.Tasks.Task.Run(() => myEngine.SetXRotation(0.0f));
+            Assert.False(setter.Wait(100));
+            renderIsDone.SetValue(myEngine, true);
+            Assert.True(setter.Wait(1000));
         }
 
         [Fact]
