@@ -76,8 +76,7 @@ namespace My3DGFXEngineWrapper
 
         unsafe public void Update(float anElapsedTime)
         {
-            bool isAutoRotationTrue = true;
-            if (myAutoRotationFlag == isAutoRotationTrue)
+            if (myAutoRotationFlag)
             {
                 myYRotation = myYRotation + anElapsedTime;
             }
@@ -89,8 +88,7 @@ namespace My3DGFXEngineWrapper
             Module1.SetPosition(&myCameraInstance->myTransform, myStrafeValue, myHeaveValue, myZoomValue);
             Module1.SetRotation(&myCameraInstance->myTransform, myPitchValue, myYawValue, 0.0f);
             Module1.SetLightIntensity(myLight, myMainLightIntensity);
-            bool isTransparentTrue = true;
-            if (myTransparencyFlag == isTransparentTrue)
+            if (myTransparencyFlag)
             {
                 Module1.SetRenderState(myModelNode, myRenderAlphaTestString);
             }

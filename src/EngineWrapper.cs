@@ -35,9 +35,8 @@ namespace My3DGFXEngineWrapper
 
         public void Update(float someElapsedTime)
         {
-            bool isRenderReady = true;
             myElapsedTime = (float)(myElapsedTime + someElapsedTime / 1000.0);
-            if (myRenderIsDoneFlag == isRenderReady && (myPausedFlag == false))
+            if (myRenderIsDoneFlag && !myPausedFlag)
             {
                 myUpdateActive = true;
                 myApp.Update(myElapsedTime);
@@ -48,20 +47,18 @@ namespace My3DGFXEngineWrapper
 
         unsafe public void Render()
         {
-            bool isRenderReady = true;
-            if (myPausedFlag == false && myRenderIsDoneFlag == isRenderReady)
+            if (!myPausedFlag && myRenderIsDoneFlag)
             {
                 myRenderIsDoneFlag = false;
                 myApp.Render();
                 Module1.Present(Module1.GetRenderContext());
-                myRenderIsDoneFlag = isRenderReady;
+                myRenderIsDoneFlag = true;
             }
         }
 
         public void SetXRotation(float anXRotation)
         {
-            bool isPausedTrue = true;
-            if (IsPaused() == isPausedTrue)
+            if (IsPaused())
             {
                 return;
             }
@@ -72,8 +69,7 @@ namespace My3DGFXEngineWrapper
 
         public void SetYRotation(float aYRotation)
         {
-            bool isPausedTrue = true;
-            if (IsPaused() == isPausedTrue)
+            if (IsPaused())
             {
                 return;
             }
@@ -84,8 +80,7 @@ namespace My3DGFXEngineWrapper
 
         public void SetZRotation(float aZRotation)
         {
-            bool isPausedTrue = true;
-            if (IsPaused() == isPausedTrue)
+            if (IsPaused())
             {
                 return;
             }
@@ -96,8 +91,7 @@ namespace My3DGFXEngineWrapper
 
         public void SetAutoRotate([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool aRotationFlag)
         {
-            bool isPausedTrue = true;
-            if (IsPaused() == isPausedTrue)
+            if (IsPaused())
             {
                 return;
             }
@@ -108,8 +102,7 @@ namespace My3DGFXEngineWrapper
 
         public void PitchCamera(float aPitch)
         {
-            bool isPausedTrue = true;
-            if (IsPaused() == isPausedTrue)
+            if (IsPaused())
             {
                 return;
             }
@@ -120,8 +113,7 @@ namespace My3DGFXEngineWrapper
 
         public void YawCamera(float aYaw)
         {
-            bool isPausedTrue = true;
-            if (IsPaused() == isPausedTrue)
+            if (IsPaused())
             {
                 return;
             }
@@ -132,8 +124,7 @@ namespace My3DGFXEngineWrapper
 
         public void ReloadCurrent()
         {
-            bool isPausedTrue = true;
-            if (IsPaused() == isPausedTrue)
+            if (IsPaused())
             {
                 return;
             }
@@ -179,8 +170,7 @@ namespace My3DGFXEngineWrapper
 
         public void DeActivateCubeMap()
         {
-            bool isPausedTrue = true;
-            if (IsPaused() == isPausedTrue)
+            if (IsPaused())
             {
                 return;
             }
@@ -191,8 +181,7 @@ namespace My3DGFXEngineWrapper
 
         public void ApplyLightRotation(float anXRotation, float aYRotation, float aZRotation)
         {
-            bool isPausedTrue = true;
-            if (IsPaused() == isPausedTrue)
+            if (IsPaused())
             {
                 return;
             }
@@ -203,8 +192,7 @@ namespace My3DGFXEngineWrapper
 
         public void ApplyLightColor(float anR, float aG, float aB)
         {
-            bool isPausedTrue = true;
-            if (IsPaused() == isPausedTrue)
+            if (IsPaused())
             {
                 return;
             }
@@ -215,8 +203,7 @@ namespace My3DGFXEngineWrapper
 
         public void ApplyLightIntensity(float anIntensity)
         {
-            bool isPausedTrue = true;
-            if (IsPaused() == isPausedTrue)
+            if (IsPaused())
             {
                 return;
             }
@@ -227,8 +214,7 @@ namespace My3DGFXEngineWrapper
 
         public void SetTransparency([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool aFlag)
         {
-            bool isPausedTrue = true;
-            if (IsPaused() == isPausedTrue)
+            if (IsPaused())
             {
                 return;
             }
@@ -239,8 +225,7 @@ namespace My3DGFXEngineWrapper
 
         public void ZoomCamera(float aZoomValue)
         {
-            bool isPausedTrue = true;
-            if (IsPaused() == isPausedTrue)
+            if (IsPaused())
             {
                 return;
             }
@@ -251,8 +236,7 @@ namespace My3DGFXEngineWrapper
 
         public void HeaveCamera(float aHeaveValue)
         {
-            bool isPausedTrue = true;
-            if (IsPaused() == isPausedTrue)
+            if (IsPaused())
             {
                 return;
             }
@@ -263,8 +247,7 @@ namespace My3DGFXEngineWrapper
 
         public void StrafeCamera(float aStrafeValue)
         {
-            bool isPausedTrue = true;
-            if (IsPaused() == isPausedTrue)
+            if (IsPaused())
             {
                 return;
             }
@@ -361,13 +344,12 @@ namespace My3DGFXEngineWrapper
 
         public void Pause()
         {
-            bool isPausedTrue = true;
-            while (IsPaused() == isPausedTrue || myApp == null)
+            while (IsPaused() || myApp == null)
             {
                 Module1.Sleep(1u);
             }
             myPausedFlag = true;
-            while (myRenderIsDoneFlag == false || myUpdateActive == isPausedTrue)
+            while (!myRenderIsDoneFlag || myUpdateActive)
             {
                 Module1.Sleep(1u);
             }
@@ -413,9 +395,8 @@ namespace My3DGFXEngineWrapper
         [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
         private bool IsPaused()
         {
-            bool isPausedTrue = true;
             bool result;
-            if (myPausedFlag == isPausedTrue)
+            if (myPausedFlag)
             {
                 result = true;
             }
@@ -483,8 +464,7 @@ namespace My3DGFXEngineWrapper
 
         unsafe public void CreateALModel(std.NativeString* aSavePath)
         {
-            bool isTransparentTrue = true;
-            if (myTransparencyFlag == isTransparentTrue)
+            if (myTransparencyFlag)
             {
                 Module1.SetRenderState(myModelNode, myRenderAlphaTestString);
             }
