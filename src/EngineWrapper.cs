@@ -388,8 +388,7 @@ namespace My3DGFXEngineWrapper
             myRenderIsDoneFlag = true;
             myPausedFlag = false;
             myElapsedTime = 0.0f;
-            bool W3D_SUCCEEDED = myApp.Init();
-            return W3D_SUCCEEDED;
+            return myApp.Init();
         }
 
         [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
@@ -449,17 +448,17 @@ namespace My3DGFXEngineWrapper
 
         public void SetXRotation(float anXRotation)
         {
-            myXRotation = anXRotation * System.Convert.ToSingle(3.14);
+            myXRotation = anXRotation * 3.14f;
         }
 
         public void SetYRotation(float aYRotation)
         {
-            myYRotation = aYRotation * System.Convert.ToSingle(3.14);
+            myYRotation = aYRotation * 3.14f;
         }
 
         public void SetZRotation(float aZRotation)
         {
-            myZRotation = aZRotation * System.Convert.ToSingle(3.14);
+            myZRotation = aZRotation * 3.14f;
         }
 
         unsafe public void CreateALModel(std.NativeString* aSavePath)
@@ -483,12 +482,12 @@ namespace My3DGFXEngineWrapper
 
         public void Heave(float aHeaveValue)
         {
-            myHeaveValue = aHeaveValue * System.Convert.ToSingle(10);
+            myHeaveValue = aHeaveValue * 10.0f;
         }
 
         public void Strafe(float aStrafeValue)
         {
-            myStrafeValue = aStrafeValue * System.Convert.ToSingle(10);
+            myStrafeValue = aStrafeValue * 10.0f;
         }
 
         public void Pitch(float aPitchValue)
@@ -522,12 +521,12 @@ namespace My3DGFXEngineWrapper
             bool result;
             if (mySkinnedOffset != null)
             {
-                aSkinnedOffsetStruct.pos[0] = (*(float*)(Module1.GetPos(mySkinnedOffset)));
-                aSkinnedOffsetStruct.pos[1] = (*(System.Single*)((byte*)Module1.GetPos(mySkinnedOffset) + 4));
-                aSkinnedOffsetStruct.pos[2] = (*(System.Single*)((byte*)Module1.GetPos(mySkinnedOffset) + 8));
-                aSkinnedOffsetStruct.rot[0] = *(float*)(Module1.GetRot(mySkinnedOffset));
-                aSkinnedOffsetStruct.rot[1] = *(System.Single*)((byte*)Module1.GetRot(mySkinnedOffset) + 4);
-                aSkinnedOffsetStruct.rot[2] = *(System.Single*)((byte*)Module1.GetRot(mySkinnedOffset) + 8);
+                aSkinnedOffsetStruct.pos[0] = Module1.GetPos(mySkinnedOffset)[0];
+                aSkinnedOffsetStruct.pos[1] = Module1.GetPos(mySkinnedOffset)[1];
+                aSkinnedOffsetStruct.pos[2] = Module1.GetPos(mySkinnedOffset)[2];
+                aSkinnedOffsetStruct.rot[0] = Module1.GetRot(mySkinnedOffset)[0];
+                aSkinnedOffsetStruct.rot[1] = Module1.GetRot(mySkinnedOffset)[1];
+                aSkinnedOffsetStruct.rot[2] = Module1.GetRot(mySkinnedOffset)[2];
                 result = true;
             }
             else
